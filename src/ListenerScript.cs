@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class ListenerScript : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		Transform parent = transform.parent;
+		// Unparented briefly so the facing is set in world space, then reattached.
+		transform.parent = null;
+		
+		Vector3 rel = new Vector3(0, 0, 1);
+		Vector3 dir = Camera.main.transform.TransformDirection(rel);
+		// Faces the camera's horizontal forward, ignoring its pitch.
+		dir.y = 0;
+		transform.LookAt(transform.position + dir);
+		transform.parent = parent;
+	}
+}
