@@ -248,7 +248,7 @@ public class EnemyScript : MonoBehaviour {
 	
 	private void shoot() {
 		Transform shoot_point_t = shoot_point;
-		GameObject obj = (GameObject)Instantiate(bullet, shoot_point_t.position, transform.rotation);
+		GameObject obj = (GameObject)Instantiate(this.bullet, shoot_point_t.position, transform.rotation);
 		if (!obj.rigidbody.isKinematic) {
 			// Kinematic bullets move themselves; only physics bullets get the 20 unit/s launch
 			// speed.

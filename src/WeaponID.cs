@@ -1,0 +1,5 @@
+public enum WeaponID {
+	Gun,
+	Laser,
+	RPG
+}
