@@ -273,8 +273,8 @@ public static class Levels
 
         GameObject bolt = bullet("EnemyBullet", red, sound("enemy_shoot"), 10f, true, 0.3f);
         EnemyScript walker = enemy("Walker", red);
-        walker.laser_drop_chance = 0.3f;
-        walker.gun_drop_chance = 0.5f;
+        walker.laser_drop_chance = 0.5f;
+        walker.gun_drop_chance = 1f;
         EnemyScript jumper = enemy("Jumper", red);
         jumper.is_jumper = true;
         EnemyScript flyer = enemy("Flyer", red);
@@ -307,9 +307,9 @@ public static class Levels
         box(machine_object, Vector3.zero, new Vector3(2f, 5f, 2f));
         make("MachineParticles", new Vector3(0f, 5f, 120f), machine_object).AddComponent<ParticleSystem>();
         var machine = machine_object.AddComponent<MachineScript>();
-        GameObject pad = make("Pad", new Vector3(5f, 0.25f, 120f));
+        GameObject pad = make("Pad", new Vector3(5f, 0.25f, 118f));
         box(pad, Vector3.zero, new Vector3(2f, 0.5f, 2f), true);
-        pad.AddComponent<SpringScript>().speed = 15f;
+        pad.AddComponent<SpringScript>();
         pad.SetActive(false);
         machine.pads = new[] { pad };
 
