@@ -13,6 +13,7 @@ public static class Program
         start();
         string line;
         while ((line = Console.ReadLine()) != null) command(line, Console.Out);
+        PlayerPrefs.Save(); // as Unity does on quit
     }
 
     public static void start()

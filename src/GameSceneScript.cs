@@ -81,6 +81,7 @@ public class GameSceneScript : MonoBehaviour {
 	
 		current_wave = 0;
 		in_wave = false;
+		GeneratorScript.in_generate = 0;
 		
 		script = this;
 		Screen.showCursor = false;
@@ -233,6 +234,7 @@ public class GameSceneScript : MonoBehaviour {
 	
 	public static void reset_save() {
 		if (!has_save()) return;
+		has_loaded_save = false;
 		PlayerPrefs.DeleteKey("Save");	
 	}
 	

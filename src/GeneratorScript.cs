@@ -33,6 +33,7 @@ public class GeneratorScript : MonoBehaviour {
 	
 	private IEnumerator start_wave(int wave) {
 		in_create = true;
+		in_generate ++;
 		foreach (WaveData data in waves) {
 			if (data.wave != wave) continue;
 			// Each matching entry waits 3 seconds before spawning.
@@ -65,8 +66,6 @@ public class GeneratorScript : MonoBehaviour {
 			}
 		}
 		in_create = false;
-		// Paired with the increment in Update; looping re-runs do not increment, so they still
-		// decrement.
 		in_generate --;
 	}
 	
@@ -109,7 +108,6 @@ public class GeneratorScript : MonoBehaviour {
 			// Each new scene wave number starts this generator's matching entries once.
 			if (GameSceneScript.current_wave != current_wave) {
 				current_wave = GameSceneScript.current_wave;	
-				in_generate ++;
 				StartCoroutine(start_wave(current_wave));
 			}
 		}

@@ -419,7 +419,7 @@ namespace UnityEngine
             {
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (engine || f.IsPublic && !f.IsNotSerialized) f.SetValue(to, remap(f.GetValue(from), map));
+                    if ((engine || f.IsPublic) && !f.IsNotSerialized) f.SetValue(to, remap(f.GetValue(from), map));
             }
         }
 

@@ -30,7 +30,7 @@ namespace UnityEngine
         bool playing;
         public AudioClip clip;
         public bool loop;
-        public float pitch = 1f, volume = 1f;
+        public float pitch = 1f;
         public bool isPlaying => playing && (loop || Time.time < until);
         public void Play()
         {
@@ -40,7 +40,6 @@ namespace UnityEngine
             until = Time.time + clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f);
         }
         public void Pause() => playing = false;
-        public void Stop() => playing = false;
         public void PlayOneShot(AudioClip clip) { if (clip) Host.played.Add(clip.name); }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { if (clip) Host.played.Add(clip.name); }
     }
@@ -62,8 +61,18 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
+        [System.NonSerialized] Material own;
         public Material sharedMaterial;
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
+        /// The renderer's own copy of its shared material, made on first use.
+        public Material material
+        {
+            get
+            {
+                if (sharedMaterial != own && sharedMaterial) own = sharedMaterial = new Material(sharedMaterial);
+                return sharedMaterial;
+            }
+            set => sharedMaterial = own = value;
+        }
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public class MeshRenderer : Renderer { }
@@ -74,7 +83,6 @@ namespace UnityEngine
         int width;
         public Texture2D(int width, int height) { this.width = width; pixels = new Color[width * height]; }
         public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void Apply() { }
     }
 

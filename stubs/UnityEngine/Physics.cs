@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum ConfigurableJointMotion { Locked, Limited, Free }
+    public enum ForceMode { Force, VelocityChange }
+    public enum ConfigurableJointMotion { Locked, Free }
 
     public class Rigidbody : Component
     {
@@ -17,8 +17,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (mode == ForceMode.Force) push += force / mass;
-            else if (mode == ForceMode.Acceleration) push += force;
-            else velocity += mode == ForceMode.Impulse ? force / mass : force;
+            else velocity += force;
         }
     }
 
