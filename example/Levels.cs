@@ -99,6 +99,7 @@ public static class Levels
     static GameObject drop(string name, Vector3 position, WeaponID type, int ammo, Material m)
     {
         GameObject g = make(name, position);
+        g.layer = 2; // Ignore Raycast: a drop hides no one from an enemy's sight
         body(g);
         box(g, Vector3.zero, Vector3.one * 0.5f);
         look<MeshRenderer>(g, m);
@@ -281,6 +282,7 @@ public static class Levels
         flyer.is_flyer = true;
         flyer.use_los = false;
         flyer.move_speed = 3f;
+        flyer.health = 3f;
         EnemyScript shooter = enemy("Shooter", red);
         shooter.is_shooter = true;
         shooter.charge_time = 0.3f;

@@ -5,25 +5,22 @@ using Xunit;
 
 public class LevelTests
 {
-	// Past the intro; through the first dialogue zone; a deadly hit (job 6) and the reload.
-	public static Play start(string f = null) { var p = new Play(f); p.run("run 140"); keys(p, 8); return p; }
-	public static void zone(Play p) { p.run("Vertical 1", "run 90", "Vertical 0"); keys(p, 4); }
-	public static void die(Play p) { var m = me(p); m.apply_damage(m.gameObject, 100f); p.run("run 150"); }
-	public static void keys(Play p, int n) { for (int i = 0; i < n; i++) p.run("key", "run 1"); }
-	public static void has(Play p, string s, params string[] c) => Assert.Contains(s, p.run(c));
-	public static dynamic me(Play p) => p.get("CharacterScript", "current");
-	public static Type type(Play p, string n) => ((object)me(p)).GetType().Assembly.GetType(n);
-	public static dynamic find(Play p, string n) => p.call("UnityEngine.GameObject", "Find", n);
-	public static dynamic v(Play p, float x, float y, float z) => Activator.CreateInstance(((object)p.get("GameSceneScript", "save_point")).GetType(), x, y, z);
-	public static void put(Play p, float x, float z) => me(p).transform.position = v(p, x, 0, z);
-	public static dynamic comp(Play p, string n, string t) { object g = find(p, n); Type o = g.GetType(); return o.GetMethod("GetComponent").MakeGenericMethod(type(p, t) ?? o.Assembly.GetType(t)).Invoke(g, null); }
+	// A deadly hit (job 6) and the reload.
+	internal static void die(Play p) { var m = me(p); m.apply_damage(m.gameObject, 100f); p.run("run 150"); }
+	internal static void has(Play p, string s, params string[] c) => Assert.Contains(s, p.run(c));
+	internal static dynamic me(Play p) => p.get("CharacterScript", "current");
+	internal static Type type(Play p, string n) => ((object)me(p)).GetType().Assembly.GetType(n);
+	internal static dynamic find(Play p, string n) => p.call("UnityEngine.GameObject", "Find", n);
+	internal static dynamic v(Play p, float x, float y, float z) => Activator.CreateInstance(((object)p.get("GameSceneScript", "save_point")).GetType(), x, y, z);
+	internal static void put(Play p, float x, float z) => me(p).transform.position = v(p, x, 0, z);
+	internal static dynamic comp(Play p, string n, string t) { object g = find(p, n); Type o = g.GetType(); return o.GetMethod("GetComponent").MakeGenericMethod(type(p, t) ?? o.Assembly.GetType(t)).Invoke(g, null); }
 	// Removes every enemy (killing them is job 7's).
-	public static void clear(Play p) { foreach (object e in (Array)p.call("UnityEngine.GameObject", "FindGameObjectsWithTag", "Enemy")) p.call("UnityEngine.Object", "Destroy", e); }
+	internal static void clear(Play p) { foreach (object e in (Array)p.call("UnityEngine.GameObject", "FindGameObjectsWithTag", "Enemy")) p.call("UnityEngine.Object", "Destroy", e); }
 
 	[Fact] // Job 10: loop generator (no ammo, within 50, anew once dead), dynamic wave, waves advance.
 	public void generators()
 	{
-		var p = start();
+		var p = Play.level();
 		put(p, 0, 62); // 48 from the loop generator, 37 from the first
 		has(p, "enemies=0 ", "run 200");
 		has(p, "ammo=0 weapon=Gun wave=0 enemies=1 ", "mouse 400 100", "Fire1 1", "run 300", "Fire1 0", "run 200");
@@ -39,8 +36,8 @@ public class LevelTests
 	[Fact] // Job 11: doors open (camera, sound, animation), lead to the saved checkpoint or the next level.
 	public void doors()
 	{
-		var p = start();
-		zone(p);
+		var p = Play.level();
+		p.zone();
 		for (int i = 0; i < 4; i++) { p.run("run 185"); clear(p); } // waves 0 and 1
 		has(p, "wave=2 enemies=0 text=\"\" sounds=finish", "run 2");
 		Assert.Equal(26.2, find(p, "Main Camera").transform.position.z, 1);
@@ -58,7 +55,7 @@ public class LevelTests
 	[Fact] // Job 12: grab, carry, let go the wire's end; plugged in, it starts the machine; its pad throws.
 	public void wire_machine_pad()
 	{
-		var p = start();
+		var p = Play.level();
 		put(p, 2, 107); // by the wire's end
 		dynamic end = find(p, "WireEnd").transform;
 		has(p, "take", "Fire1 1", "run 2", "Fire1 0", "Horizontal -1", "run 20", "Horizontal 0");
@@ -74,7 +71,7 @@ public class LevelTests
 	[Fact] // Job 13: the checkpoint is saved and used on reload; reset_save forgets it.
 	public void saves()
 	{
-		var p = start();
+		var p = Play.level();
 		put(p, 0, 37); // before the first door
 		p.run("Vertical 1", "run 30", "Vertical 0");
 		die(p);
@@ -87,7 +84,7 @@ public class LevelTests
 	[Fact] // Job 14: start_win plays the win music, then flashes green and calls back.
 	public void win()
 	{
-		var p = start();
+		var p = Play.level();
 		bool won = false;
 		Action a = () => won = true;
 		p.call("GameSceneScript", "start_win", Delegate.CreateDelegate(type(p, "WinCallback"), a.Target, a.Method));
@@ -101,7 +98,7 @@ public class LevelTests
 	[Fact] // Job 15: the kill zone kills the walkers that chase through it, then the player.
 	public void kill_zone()
 	{
-		var p = start();
+		var p = Play.level();
 		put(p, -18, 21); // beyond the zone (x -16 to -12)
 		comp(p, "Generator", "GeneratorScript").start_dynamic_wave(0);
 		has(p, "enemies=1 ", "run 420"); // the jumper, out at 6 s, left
@@ -111,7 +108,7 @@ public class LevelTests
 	[Fact] // Job 16: laser beam and display, earth, listener, flash and shake.
 	public void effects()
 	{
-		var p = start();
+		var p = Play.level();
 		dynamic m = me(p), e = find(p, "Earth").transform, c = find(p, "Main Camera").transform;
 		p.call("GameSceneScript", "drop_laser", m.transform.position); // picked up at once
 		p.run("run 5", "mouse 400 500", "Fire1 1", "run 1", "Fire1 0", "run 12");

@@ -31,6 +31,18 @@ public class Play
         invoke(example.GetType("Program").GetMethod("start"));
     }
 
+    /// Level 1 with the intro cleared (keys do nothing when a save skips it).
+    public static Play level(string prefs = null)
+    {
+        var p = new Play(prefs);
+        p.run("run 140");
+        p.keys(8);
+        return p;
+    }
+    public string keys(int n) => string.Concat(Enumerable.Range(0, n).Select(_ => run("key", "run 1")));
+    /// Walks into the first dialogue zone and clears its two lines.
+    public string zone() => run("Vertical 1", "run 90", "Vertical 0") + keys(4);
+
     static object invoke(MethodInfo m, params object[] args) =>
         m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, args, null);
 

@@ -13,12 +13,8 @@ public class PlayerTests
     {
         string f = null;
         if (save != null) File.WriteAllText(f = Path.GetTempFileName(), "Save\t" + save);
-        var p = new Play(f);
-        p.run("run 200");
-        keys(p, save == null ? 8 : 0);
-        return p;
+        return Play.level(f);
     }
-    static string keys(Play p, int n) => string.Concat(Enumerable.Range(0, n).Select(_ => p.run("key", "run 1")));
     // Runs up to 20 s until the output shows what; returns the output.
     static string until(Play p, string what, string s = "")
     {
@@ -32,10 +28,9 @@ public class PlayerTests
     static dynamic flash(Play p) => p.get("GameSceneScript", "script").fullscreen_quad.renderer.material.color;
     // Whether that animation shows.
     static bool shows(Play p, string gait) => Enumerable.Range(0, 4).Any(i => p.call("UnityEngine.GameObject", "Find", gait + i) != null);
-    // Clears the zone's dialogue; shoots both crates; picks up their drops.
-    static string zone(Play p) => p.run("Vertical 1", "run 90", "Vertical 0") + keys(p, 4);
+    // Shoots both crates; clears the zone and the crates and picks up their drops.
     static string crates(Play p) => p.run("mouse 550 440", "Fire1 1", "run 40", "mouse 250 440", "run 40", "Fire1 0");
-    static string arm(Play p) => zone(p) + crates(p) + p.run("Vertical 1", "run 42", "Vertical 0", "run 10", "Horizontal 1")
+    static string arm(Play p) => p.zone() + crates(p) + p.run("Vertical 1", "run 42", "Vertical 0", "run 10", "Horizontal 1")
         + until(p, "=Laser") + p.run("Horizontal -1") + until(p, "=RPG");
 
     [Fact] // Job 2: intro dialogue
@@ -45,9 +40,9 @@ public class PlayerTests
         string s = p.run("run 190", "Vertical 1", "Jump 1", "run 15", "run 33", "run 4");
         Matches("\"Hi.\" sounds=talk,talk,talk\\s.*\"Hi.\" sounds=\\s.*\"Hi. M\" sounds=talk\\s$", s);
         All(pos(s), v => Equal(0, v, 2));
-        Contains("\"Hi. My name is Tim.\" sounds=dialog_next", keys(p, 1));
-        Contains("\"I\"", keys(p, 1));
-        EndsWith("\"\" sounds=dialog_end", keys(p, 6).TrimEnd());
+        Contains("\"Hi. My name is Tim.\" sounds=dialog_next", p.keys(1));
+        Contains("\"I\"", p.keys(1));
+        EndsWith("\"\" sounds=dialog_end", p.keys(6).TrimEnd());
         True(pos(p.run("Vertical 1", "run 30"))[2] > 1);
         Contains("text=\"\"", start("Checkpoint1").run("run 60"));
     }
@@ -115,7 +110,7 @@ public class PlayerTests
     public void enemies()
     {
         var p = start();
-        until(p, "enemy_destroy", zone(p) + p.run("RightVertical 1", "Fire1 1"));
+        until(p, "enemy_destroy", p.zone() + p.run("RightVertical 1", "Fire1 1"));
         True(count(p, "Particle") >= 12);
         string s = until(p, "player_hit", until(p, "enemies=0") + p.run("Fire1 0"));
         True(s.Contains("enemy_jump") && !s.Contains("enemy_jump,enemy_jump") && num(s, "hp") < 100);
@@ -130,7 +125,7 @@ public class PlayerTests
         var p = start();
         string s = p.run("Vertical 1", "run 45", "Vertical 0", "mouse 550 528", "Fire1 1", "run 60", "Fire1 0");
         True(s.Contains("shoot") && !s.Contains("crate") && count(p, "Crate ") == 2);
-        Matches("(?s)crate_hit.*crate_destroy.*crate_hit.*crate_destroy", zone(p) + crates(p));
+        Matches("(?s)crate_hit.*crate_destroy.*crate_hit.*crate_destroy", p.zone() + crates(p));
         s = p.run("list");
         True(!s.Contains("Crate ") && s.Contains("HiddenRocketDrop ") && s.Contains("LaserDrop "));
     }
@@ -141,7 +136,7 @@ public class PlayerTests
         var p = start();
         DoesNotContain("dialog", p.run("Vertical 1", "run 40"));
         True(pos(until(p, "dialog_enter"))[2] > 8);
-        Matches("(?s)Crates\\..*Shoot the crates.*dialog_end", keys(p, 4));
+        Matches("(?s)Crates\\..*Shoot the crates.*dialog_end", p.keys(4));
         string s = p.run("Vertical -1", "run 40", "Vertical 1", "run 60");
         True(pos(s)[2] > 10 && !s.Contains("dialog"));
     }

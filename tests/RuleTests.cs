@@ -8,7 +8,7 @@ public class RuleTests
 	[Fact] // Dialogue: after show_text's delay and 1 s, 0.08 s a letter, 0.3 after ',', 0.6 after '.'; wraps at 16 (15 on the first line).
 	public void dialogue_pace_and_wrap()
 	{
-		var p = start();
+		var p = Play.level();
 		p.call("DialogScript", "show_text", 0.5f, new[] { "Tim", "Hi, you. aaaaaaa bb" });
 		has(p, "text=\"Hi,\"", "run 108");
 		has(p, "text=\"Hi, you.\"", "run 51");
@@ -30,7 +30,7 @@ public class RuleTests
 	[Fact] // Tangent aim: with the muzzle 0.3 to the side, the shot line passes through the cursor.
 	public void shot_line_through_cursor()
 	{
-		var p = start();
+		var p = Play.level();
 		p.run("mouse 550 473", "Fire1 1", "run 20", "Fire1 0"); // the cursor at (4, 1, 5.985)
 		dynamic b = null;
 		foreach (dynamic g in (Array)p.call("UnityEngine.Host", "roots")) if (g.name == "Bullet") b = g; // the newest
@@ -41,8 +41,8 @@ public class RuleTests
 	[Fact] // Weapons: a lower weapon's pickup only adds ammo; an empty one gives way to the best with ammo.
 	public void weapon_pickup_and_fallback()
 	{
-		var p = start();
-		zone(p);
+		var p = Play.level();
+		p.zone();
 		p.run("mouse 250 449", "Fire1 1", "run 30", "Fire1 0", "run 30"); // breaks the rocket crate
 		has(p, "ammo=5 weapon=RPG", "Horizontal -1", "Vertical 1", "run 50", "Horizontal 0", "Vertical 0", "run 5");
 		p.call("GameSceneScript", "drop_laser", me(p).transform.position); // as an enemy drops it
@@ -53,12 +53,12 @@ public class RuleTests
 	[Fact] // Waves: no wave counts while a generator is still spawning; after a death mid-wave, waves count again.
 	public void wave_waits_for_spawning()
 	{
-		var p = start();
-		zone(p);
+		var p = Play.level();
+		p.zone();
 		p.run("run 190"); clear(p); // walkers out, the jumper 3 s away
 		has(p, "wave=0 ", "run 3");
 		die(p);
-		zone(p);
+		p.zone();
 		for (int i = 0; i < 2; i++) { p.run("run 185"); clear(p); }
 		has(p, "wave=1 ", "run 3");
 	}
@@ -66,7 +66,7 @@ public class RuleTests
 	[Fact] // Waves: a dynamic wave still spawning holds the wave too.
 	public void dynamic_wave_holds_wave()
 	{
-		var p = start();
+		var p = Play.level();
 		comp(p, "Generator", "GeneratorScript").start_dynamic_wave(0);
 		p.run("run 190"); clear(p); // walkers out, the jumper 3 s away
 		has(p, "wave=0 ", "run 3");
@@ -75,7 +75,7 @@ public class RuleTests
 	[Fact] // Save: a game started with a save skips the intro and starts 3 units in front of the checkpoint.
 	public void start_from_save()
 	{
-		var p = start();
+		var p = Play.level();
 		put(p, 0, 37);
 		p.run("Vertical 1", "run 30"); // through the first door
 		p = new Play(p.prefs);
