@@ -738,8 +738,7 @@ public class CharacterScript : MonoBehaviour
 
         // check every wire endpoint
         GameObject[] list = GameObject.FindGameObjectsWithTag("Wire");
-        // Grabs a wire end within 3 units of the muzzle. Every match is taken in turn, so the last
-        // one in the list wins.
+        // Grabs a wire end within 3 units of the muzzle; the first one in the list is taken.
         foreach (GameObject item in list)
         {
             RopeScript script = item.GetComponent<RopeScript>();
@@ -755,6 +754,7 @@ public class CharacterScript : MonoBehaviour
                 {
                     set_joint(b);
                     wire = script;
+                    break;
                 }
             }
         }

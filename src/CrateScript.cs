@@ -48,6 +48,7 @@ public class CrateScript : MonoBehaviour
                     Instantiate(item, cp, item.transform.rotation);
                 }
             }
+            enabled = false; // Destroy waits for the frame's end; a second hit this frame does nothing
             Destroy(gameObject);
         }
         else

@@ -41,6 +41,7 @@ public class DialogScript : MonoBehaviour
         animator = GetComponent<Animator>();
         current = this;
         text_mesh.text = string.Empty;
+        text = null;
         gameObject.SetActive(false);
 
         if (!is_first)
@@ -69,7 +70,8 @@ public class DialogScript : MonoBehaviour
     }
     public static void show_text(float delay, params string[] strings)
     {
-        current.StartCoroutine(delay_text(delay, strings));
+        // Runs on the scene controller: the dialog object is inactive until a dialogue shows.
+        GameSceneScript.script.StartCoroutine(delay_text(delay, strings));
     }
 
     public static void show_text(params string[] strings)

@@ -242,8 +242,9 @@ public class GameSceneScript : MonoBehaviour {
 		if (!has_save()) return;
 		string key = PlayerPrefs.GetString("Save");
 		// The save holds a checkpoint object's name; the checkpoint is found by that name in the
-		// scene.
+		// scene. A name this scene doesn't hold (another level's checkpoint) drops the save.
 		GameObject save_object = GameObject.Find(key);
+		if (save_object == null) { reset_save(); return; }
 		set_save(save_object.transform);
 	}
 	
@@ -272,8 +273,8 @@ public class GameSceneScript : MonoBehaviour {
 		PlayerPrefs.Save();
 	}
 	
-	void OnDisable() {
-		Screen.showCursor = false;
+	void OnDestroy() {
+		Screen.showCursor = true;
 	}
 	/// <summary>
 	/// Uniform random unit vector: the middle component is uniform in -1..1 and the other two lie

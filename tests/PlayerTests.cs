@@ -139,5 +139,8 @@ public class PlayerTests
         Matches("(?s)Crates\\..*Shoot the crates.*dialog_end", p.keys(4));
         string s = p.run("Vertical -1", "run 40", "Vertical 1", "run 60");
         True(pos(s)[2] > 10 && !s.Contains("dialog"));
+        until(p = start(), "dialog_enter", p.run("Vertical 1"));
+        p.call("UnityEngine.Application", "LoadLevel", 1); // loaded anew mid-dialogue, the player moves
+        True(pos(p.run("run 30"))[2] > 1);
     }
 }

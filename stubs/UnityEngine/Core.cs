@@ -113,6 +113,7 @@ namespace UnityEngine
         internal bool awoken, started;
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            if (!gameObject.activeInHierarchy) return null; // as Unity, which starts none on an inactive object
             var r = new Host.Routine { owner = this, body = routine };
             if (Host.step(r)) Host.routines.Add(r);
             return new Coroutine();
