@@ -9,7 +9,7 @@ using static Xunit.Assert;
 public class PlayerTests
 {
     // Level 1 with the intro cleared, or from a save at that checkpoint.
-    static Play start(string save = null)
+    internal static Play start(string save = null)
     {
         string f = null;
         if (save != null) File.WriteAllText(f = Path.GetTempFileName(), "Save\t" + save);

@@ -8,9 +8,7 @@ public class RuleTests
 	[Fact] // Dialogue, shown from a save start (no dialogue yet): after show_text's delay and 1 s, 0.08 s a letter, 0.3 after ',', 0.6 after '.'; wraps at 16 (15 on the first line).
 	public void dialogue_pace_and_wrap()
 	{
-		string f = System.IO.Path.GetTempFileName();
-		System.IO.File.WriteAllText(f, "Save\tCheckpoint1");
-		var p = Play.level(f);
+		var p = PlayerTests.start("Checkpoint1");
 		p.call("DialogScript", "show_text", 0.5f, new[] { "Tim", "Hi, you. aaaaaaa bb" });
 		has(p, "text=\"Hi,\"", "run 108");
 		has(p, "text=\"Hi, you.\"", "run 51");
@@ -83,8 +81,7 @@ public class RuleTests
 		p = new Play(p.prefs);
 		has(p, "text=\"\"", "run 250");
 		Assert.Equal(103, me(p).transform.position.z, 1);
-		System.IO.File.WriteAllText(p.prefs, "Save\tCheckpoint9"); // another level's checkpoint
-		p = Play.level(p.prefs);
+		p = PlayerTests.start("Checkpoint9"); // another level's checkpoint
 		Assert.Equal(0, me(p).transform.position.z, 1);
 		Assert.True(p.get("GameSceneScript", "script").cursor.transform.localScale.x > 0.5); // the scene started
 	}
