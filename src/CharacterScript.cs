@@ -79,12 +79,12 @@ public class CharacterScript : MonoBehaviour
     {
         animator = GetComponentInChildren<Animator>();
         current = this;
-        hand_joint = (ConfigurableJoint)GetComponent<ConfigurableJoint>();
+        hand_joint = GetComponent<ConfigurableJoint>();
         weapons.Add(new GunWeapon(this, hud_gun));
         weapons.Add(new LaserWeapon(this, hud_laser));
         weapons.Add(new RPGWeapon(this, hud_rpg));
         hp_quad_scale = hp_quad.transform.localScale;
-        anim = (AnimateScript)GetComponentInChildren<AnimateScript>();
+        anim = GetComponentInChildren<AnimateScript>();
         anim.set("Stopped");
         // Launch speed for a peak of jump_height from v^2 = 2gh; with gravity -9.81 and 2.6 this
         // gives about 7.14.
@@ -96,8 +96,7 @@ public class CharacterScript : MonoBehaviour
         if (show_fade)
         {
             show_fade = false;
-            Color c = new Color(0f, 0f, 0f, 1f);
-            GameSceneScript.set_color(c);
+            GameSceneScript.set_color(Color.black);
         }
         else
         {
@@ -114,9 +113,8 @@ public class CharacterScript : MonoBehaviour
     {
         float a = y1 - y2;
         float b = x1 - x2;
-        float ru = Mathf.Sqrt(b * b + a * a);
-        float gk = d / ru;
-        float angle = Mathf.Asin(gk);
+        float dist = Mathf.Sqrt(b * b + a * a);
+        float angle = Mathf.Asin(d / dist);
         angle -= Mathf.Atan2(a, b);
         angle = -angle;
         return angle;
@@ -140,8 +138,8 @@ public class CharacterScript : MonoBehaviour
         int layers = GameSceneScript.get_col_layers();
         if (Physics.Raycast(start_pos, -Vector3.up, out hit, 1.05f, layers))
         {
-            float an = Vector3.Angle(transform.up, hit.normal);
-            if (an < 50f)
+            float angle = Vector3.Angle(transform.up, hit.normal);
+            if (angle < 50f)
             {
                 return true;
             }
@@ -370,11 +368,11 @@ public class CharacterScript : MonoBehaviour
 
         // Per-step velocity change is clamped per axis to vel_change, which gives acceleration
         // instead of instant speed. Vertical velocity is left to gravity and jumping.
-        Vector3 il = move_vec - v;
-        il.x = Mathf.Clamp(il.x, -vel_change, vel_change);
-        il.z = Mathf.Clamp(il.z, -vel_change, vel_change);
-        il.y = 0f;
-        rigidbody.AddForce(il, ForceMode.VelocityChange);
+        Vector3 change = move_vec - v;
+        change.x = Mathf.Clamp(change.x, -vel_change, vel_change);
+        change.z = Mathf.Clamp(change.z, -vel_change, vel_change);
+        change.y = 0f;
+        rigidbody.AddForce(change, ForceMode.VelocityChange);
 
         // Adds one more gravity force on top of the Rigidbody's own, so the character falls faster
         // than plain physics.
@@ -420,13 +418,13 @@ public class CharacterScript : MonoBehaviour
         Vector3 vec;
         float horiz = Input.GetAxis("RightHorizontal");
         float vert = Input.GetAxis("RightVertical");
-        Vector3 current = new Vector3(horiz, 0f, vert);
+        Vector3 stick = new Vector3(horiz, 0f, vert);
         // Right stick above 0.3 switches aiming to gamepad mode for good; below it the last look
         // direction is kept.
-        if (current.magnitude >= 0.3f)
+        if (stick.magnitude >= 0.3f)
         {
             enable_gamepad();
-            vec = Camera.main.transform.TransformDirection(current);
+            vec = Camera.main.transform.TransformDirection(stick);
             vec.y = 0;
             vec = vec.normalized;
             look_vec = vec;
@@ -441,8 +439,7 @@ public class CharacterScript : MonoBehaviour
             return;
         }
         target_rot = Quaternion.LookRotation(vec, Vector3.up);
-        Quaternion current_rot = Quaternion.Slerp(transform.rotation, target_rot, rotate_speed * Time.deltaTime);
-        transform.rotation = current_rot;
+        transform.rotation = Quaternion.Slerp(transform.rotation, target_rot, rotate_speed * Time.deltaTime);
     }
     public void show_heal(bool is_spawn)
     {
@@ -496,12 +493,11 @@ public class CharacterScript : MonoBehaviour
         else
         {
             audio.PlayOneShot(player_hit);
-            // Knockback follows the attacker's forward direction, tilted upward, with a size of
-            // normal_rotate_speed.
-            Vector3 temp = obj.transform.forward;
-            temp.y += 0.3f;
-            temp = temp.normalized * normal_rotate_speed;
-            rigidbody.AddForce(temp, ForceMode.VelocityChange);
+            // Knockback follows the attacker's forward direction, tilted upward, with a size of 14.
+            Vector3 knockback = obj.transform.forward;
+            knockback.y += 0.3f;
+            knockback = knockback.normalized * 14f;
+            rigidbody.AddForce(knockback, ForceMode.VelocityChange);
         }
     }
     private void set_weapon(WeaponID weapon)
@@ -598,22 +594,21 @@ public class CharacterScript : MonoBehaviour
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             Vector3 shoot_pos = shoot_point.position;
-            Plane bg = new Plane(Vector3.up, shoot_pos);
+            Plane plane = new Plane(Vector3.up, shoot_pos);
             float distance;
-            bg.Raycast(ray, out distance);
+            plane.Raycast(ray, out distance);
             Vector3 click = ray.GetPoint(distance);
 
             Vector3 own_pos = transform.position;
 
-            float kp = shoot_point.localPosition.x;
-            kp *= transform.localScale.x;
+            float offset = shoot_point.localPosition.x;
+            offset *= transform.localScale.x;
 
-            float angle = circle_tangent_angle(click.x, click.z, own_pos.x, own_pos.z, -kp);
+            float angle = circle_tangent_angle(click.x, click.z, own_pos.x, own_pos.z, -offset);
 
             if (!double.IsNaN(angle))
             {
-                Vector3 temp = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle));
-                look_vec = temp;
+                look_vec = new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle));
                 rotate_speed = look_rotate_speed;
             }
         }
@@ -792,10 +787,10 @@ public class CharacterScript : MonoBehaviour
         GameSceneScript.use_cursor();
         hand_joint = gameObject.AddComponent<ConfigurableJoint>();
         hand_joint.autoConfigureConnectedAnchor = false;
-        hand_joint.anchor = new Vector3(8, 25, normal_rotate_speed);
-        hand_joint.axis = new Vector3(0f, 0f, 1f);
+        hand_joint.anchor = new Vector3(8, 25, 14);
+        hand_joint.axis = Vector3.forward;
         hand_joint.connectedAnchor = new Vector3(0f, 0f, -0.5f);
-        hand_joint.secondaryAxis = new Vector3(0f, 0f, -1f);
+        hand_joint.secondaryAxis = Vector3.back;
         // The joint can break under enough force; all linear motion is locked so the hand stays on
         // the wire end.
         hand_joint.breakForce = 500;
