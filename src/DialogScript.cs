@@ -78,14 +78,14 @@ public class DialogScript : MonoBehaviour
     {
         // Arguments come in character and text pairs; an odd trailing argument is ignored.
         int len = strings.Length / 2;
-        var n = new DialogType[len];
+        var list = new DialogType[len];
         for (int j = 0; j < len; j++)
         {
-            n[j] = new DialogType();
-            n[j].character = strings[j * 2];
-            n[j].text = strings[j * 2 + 1];
+            list[j] = new DialogType();
+            list[j].character = strings[j * 2];
+            list[j].text = strings[j * 2 + 1];
         }
-        show_text(n);
+        show_text(list);
     }
 
     public static void show_text(DialogType[] list)
@@ -111,15 +111,15 @@ public class DialogScript : MonoBehaviour
 
         foreach (string item in words)
         {
-            string n = current + ' ' + item;
-            if (n.Length > len)
+            string line = current + ' ' + item;
+            if (line.Length > len)
             {
                 output = output + current + '\n';
                 current = item;
             }
             else
             {
-                current = n;
+                current = line;
             }
         }
 

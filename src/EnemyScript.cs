@@ -232,13 +232,13 @@ public class EnemyScript : MonoBehaviour {
 		// Custom gravity is applied by hand each step, scaled by mass so any mass falls the same.
 		float grav = gravity * rigidbody.mass;
 		if (is_flyer) {
-			Vector3 has = transform.position;
+			Vector3 pos = transform.position;
 			float wanted_height = tpos.y;
 			// Flyers aim 0.2 to 1.2 above the player, bobbing on a cosine; below that height
 			// gravity is reversed to lift them.
 			wanted_height += (Mathf.Cos(Time.time)+1.0f)*0.5f;
 			wanted_height += 0.2f;
-			if (wanted_height >= has.y) {
+			if (wanted_height >= pos.y) {
 				grav = -grav;
 			}
 		}
@@ -247,8 +247,7 @@ public class EnemyScript : MonoBehaviour {
 	}
 	
 	private void shoot() {
-		Transform shoot_point_t = shoot_point;
-		GameObject obj = (GameObject)Instantiate(this.bullet, shoot_point_t.position, transform.rotation);
+		GameObject obj = (GameObject)Instantiate(this.bullet, shoot_point.position, transform.rotation);
 		if (!obj.rigidbody.isKinematic) {
 			// Kinematic bullets move themselves; only physics bullets get the 20 unit/s launch
 			// speed.
@@ -281,9 +280,9 @@ public class EnemyScript : MonoBehaviour {
 				audio.Play();
 			}
 			float elapse = shoot_time - (shoot_interval-charge_time);
-			float diff = (float)(elapse) / ((float)charge_time);
+			float diff = elapse / charge_time;
 			// Pitch climbs from 0.3 to 3.3 across the charge.
-			audio.pitch = 0.3f + ((float)(diff))*3f;
+			audio.pitch = 0.3f + diff*3f;
 		}
 		if (shoot_time >= shoot_interval) {
 			// Subtracting instead of zeroing keeps leftover time so the firing rhythm does not

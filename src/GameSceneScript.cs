@@ -282,9 +282,9 @@ public class GameSceneScript : MonoBehaviour {
 	/// </summary>
 	public static Vector3 vecrand() {
 		float x = Random.Range(-1.0f, 1.0f);
-		float y2 = Random.Range(0.0f, 2.0f*Mathf.PI);
-		float x1 = Mathf.Cos(y2);
-		float y1 = Mathf.Sin(y2);
+		float angle = Random.Range(0.0f, 2.0f*Mathf.PI);
+		float x1 = Mathf.Cos(angle);
+		float y1 = Mathf.Sin(angle);
 		float mod = Mathf.Sqrt(1.0f-x*x);
 		x1 *= mod;y1*= mod;
 		return new Vector3(x1, x, y1);
@@ -295,12 +295,11 @@ public class GameSceneScript : MonoBehaviour {
 		var magnitude = dir.magnitude;
 		// Angle snapped to a multiple of amount degrees, with horizontal length and y kept; e.g.
 		// amount 45 turns 30° into 45°.
-		var new_angle = Mathf.Atan2(move.z, move.x)*57.29578f;
+		var new_angle = Mathf.Atan2(move.z, move.x)*Mathf.Rad2Deg;
 		new_angle = Mathf.Round(new_angle / amount)*amount;
 		new_angle *= Mathf.Deg2Rad;
 		
-		var new_vec = new Vector3(Mathf.Cos(new_angle)*magnitude, move.y, Mathf.Sin(new_angle)*magnitude);
-		return new_vec;
+		return new Vector3(Mathf.Cos(new_angle)*magnitude, move.y, Mathf.Sin(new_angle)*magnitude);
 	}
 	public static void create_particles(Vector3 pos, int count, Material[] materials,
 		float vel = 0, float size = 1) {
@@ -314,8 +313,8 @@ public class GameSceneScript : MonoBehaviour {
 			new_par.rigidbody.velocity = vecrand()*vel*1.5f;
 			
 			if (materials.Length > 1) {
-				int without_flash = Random.Range(0, materials.Length);
-				new_par.renderer.material = materials[without_flash];
+				int index = Random.Range(0, materials.Length);
+				new_par.renderer.material = materials[index];
 			} else {
 				new_par.renderer.material = materials[0];	
 			}
