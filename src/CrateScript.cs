@@ -42,10 +42,7 @@ public class CrateScript : MonoBehaviour
                 }
                 else
                 {
-                    Vector3 ball = UnityEngine.Random.insideUnitSphere;
-                    ball *= 0.75f;
-                    Vector3 cp = pos + ball;
-                    Instantiate(item, cp, item.transform.rotation);
+                    Instantiate(item, pos + Random.insideUnitSphere * 0.75f, item.transform.rotation);
                 }
             }
             enabled = false; // Destroy waits for the frame's end; a second hit this frame does nothing

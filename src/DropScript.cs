@@ -22,7 +22,7 @@ public class DropScript : MonoBehaviour
             return;
         }
 
-        var chr = obj.gameObject.GetComponent<CharacterScript>();
+        var chr = obj.GetComponent<CharacterScript>();
         chr.add_ammo(ammo, drop_type);
         chr.show_heal(false);
         Destroy(gameObject);

@@ -87,8 +87,7 @@ public class GeneratorScript : MonoBehaviour {
 		}
 		CharacterScript char_script = CharacterScript.current;
 		if (on_no_ammo) {
-			CharacterScript current = char_script.GetComponent<CharacterScript>();
-			if (current.has_ammo()) {
+			if (char_script.has_ammo()) {
 				return;
 			}
 		}

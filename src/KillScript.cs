@@ -6,8 +6,7 @@ public class KillScript : MonoBehaviour {
 	/// </summary>
 	void OnTriggerEnter (Collider other) {
 		if (other.tag == "Player") {
-			GameObject player = other.gameObject;
-			CharacterScript script = player.GetComponent<CharacterScript>();
+			CharacterScript script = other.gameObject.GetComponent<CharacterScript>();
 			script.apply_damage(gameObject, 100.0f);
 		} else if (other.tag == "Enemy") {
 			EnemyScript script = other.gameObject.GetComponent<EnemyScript>();

@@ -13,8 +13,7 @@ public class ListenerScript : MonoBehaviour {
 		// Unparented briefly so the facing is set in world space, then reattached.
 		transform.parent = null;
 		
-		Vector3 rel = new Vector3(0, 0, 1);
-		Vector3 dir = Camera.main.transform.TransformDirection(rel);
+		Vector3 dir = Camera.main.transform.TransformDirection(Vector3.forward);
 		// Faces the camera's horizontal forward, ignoring its pitch.
 		dir.y = 0;
 		transform.LookAt(transform.position + dir);
