@@ -1,11 +1,11 @@
-// Jobs 10 to 16 of design.md, played on level 1 as the example builds it.
+// The level's parts (generators, doors, wire, checkpoints, win, kill zone, effects), played on level 1 as the example builds it.
 using System;
 using System.IO;
 using Xunit;
 
 public class LevelTests
 {
-	// A deadly hit (job 6) and the reload.
+	// A deadly hit and the reload.
 	internal static void die(Play p) { var m = me(p); m.apply_damage(m.gameObject, 100f); p.run("run 150"); }
 	internal static void has(Play p, string s, params string[] c) => Assert.Contains(s, p.run(c));
 	internal static dynamic me(Play p) => p.get("CharacterScript", "current");
@@ -14,10 +14,10 @@ public class LevelTests
 	internal static dynamic v(Play p, float x, float y, float z) => Activator.CreateInstance(((object)p.get("GameSceneScript", "save_point")).GetType(), x, y, z);
 	internal static void put(Play p, float x, float z) => me(p).transform.position = v(p, x, 0, z);
 	internal static dynamic comp(Play p, string n, string t) { object g = find(p, n); Type o = g.GetType(); return o.GetMethod("GetComponent").MakeGenericMethod(type(p, t) ?? o.Assembly.GetType(t)).Invoke(g, null); }
-	// Removes every enemy (killing them is job 7's).
+	// Removes every enemy (killing them is PlayerTests').
 	internal static void clear(Play p) { foreach (object e in (Array)p.call("UnityEngine.GameObject", "FindGameObjectsWithTag", "Enemy")) p.call("UnityEngine.Object", "Destroy", e); }
 
-	[Fact] // Job 10: loop generator (no ammo, within 50, anew once dead), dynamic wave, waves advance.
+	[Fact] // Loop generator (no ammo, within 50, anew once dead), dynamic wave, waves advance.
 	public void generators()
 	{
 		var p = Play.level();
@@ -33,7 +33,7 @@ public class LevelTests
 		has(p, "enemies=2 ", "run 200");
 	}
 
-	[Fact] // Job 11: doors open (camera, sound, animation), lead to the saved checkpoint or the next level.
+	[Fact] // Doors open (camera, sound, animation), lead to the saved checkpoint or the next level.
 	public void doors()
 	{
 		var p = Play.level();
@@ -52,7 +52,7 @@ public class LevelTests
 		has(p, "level=2", "Vertical 1", "run 40");
 	}
 
-	[Fact] // Job 12: grab, carry, let go the wire's end; plugged in, it starts the machine; its pad throws.
+	[Fact] // Grab, carry, let go the wire's end; plugged in, it starts the machine; its pad throws.
 	public void wire_machine_pad()
 	{
 		var p = Play.level();
@@ -68,7 +68,7 @@ public class LevelTests
 		Assert.True(me(p).transform.position.y > 1);
 	}
 
-	[Fact] // Job 13: the checkpoint is saved and used on reload; reset_save forgets it.
+	[Fact] // The checkpoint is saved and used on reload; reset_save forgets it.
 	public void saves()
 	{
 		var p = Play.level();
@@ -81,7 +81,7 @@ public class LevelTests
 		Assert.Equal(0, me(p).transform.position.z, 1);
 	}
 
-	[Fact] // Job 14: start_win plays the win music, then flashes green and calls back.
+	[Fact] // start_win plays the win music, then flashes green and calls back.
 	public void win()
 	{
 		var p = Play.level();
@@ -95,7 +95,7 @@ public class LevelTests
 		Assert.Equal(0.91, p.get("GameSceneScript", "script").fullscreen_quad.renderer.material.color.g, 2);
 	}
 
-	[Fact] // Job 15: the kill zone kills the walkers that chase through it, then the player.
+	[Fact] // The kill zone kills the walkers that chase through it, then the player.
 	public void kill_zone()
 	{
 		var p = Play.level();
@@ -105,7 +105,7 @@ public class LevelTests
 		has(p, "hp=0 ", "Horizontal 1", "run 30");
 	}
 
-	[Fact] // Job 16: laser beam and display, earth, listener, flash and shake.
+	[Fact] // Laser beam and display, earth, listener, flash and shake.
 	public void effects()
 	{
 		var p = Play.level();

@@ -2,7 +2,7 @@ using Xunit;
 
 public class LogoTests
 {
-    [Fact] // Job 1: fades in 0.5 s, holds 1.2 s, fades out 0.5 s, then level 1 loads.
+    [Fact] // Fades in 0.5 s, holds 1.2 s, fades out 0.5 s, then level 1 loads.
     public void logo_fades_then_loads_level_1()
     {
         var play = new Play();

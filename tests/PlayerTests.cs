@@ -33,7 +33,7 @@ public class PlayerTests
     static string arm(Play p) => p.zone() + crates(p) + p.run("Vertical 1", "run 42", "Vertical 0", "run 10", "Horizontal 1")
         + until(p, "=Laser") + p.run("Horizontal -1") + until(p, "=RPG");
 
-    [Fact] // Job 2: intro dialogue
+    [Fact] // Intro dialogue
     public void intro_dialogue()
     {
         var p = new Play();
@@ -47,7 +47,7 @@ public class PlayerTests
         Contains("text=\"\"", start("Checkpoint1").run("run 60"));
     }
 
-    [Fact] // Job 3: walking, running, jumping
+    [Fact] // Walking, running, jumping
     public void walk_run_jump()
     {
         var p = start();
@@ -65,7 +65,7 @@ public class PlayerTests
         True(Math.Abs(pos(s)[1]) < 0.01 && !s.Contains("land"));
     }
 
-    [Fact] // Job 4: aiming and firing
+    [Fact] // Aiming and firing
     public void aim_and_fire()
     {
         var p = start();
@@ -79,7 +79,7 @@ public class PlayerTests
         True(c.transform.forward.z > 0.95 && c.hud_laser.activeSelf && !cursor.activeSelf);
     }
 
-    [Fact] // Job 5: ammo pickups
+    [Fact] // Ammo pickups
     public void pickups()
     {
         var p = start();
@@ -87,7 +87,7 @@ public class PlayerTests
         True(flash(p).b == 1 && flash(p).a > 0.6 && p.get("UnityEngine.Camera", "main").orthographicSize < 8);
     }
 
-    [Fact] // Job 6: damage, death, reload
+    [Fact] // Damage, death, reload
     public void damage_and_death()
     {
         var p = start("Checkpoint1");
@@ -106,7 +106,7 @@ public class PlayerTests
         True(Math.Abs(pos(s)[0]) < 0.01 && flash(p).b == 1);
     }
 
-    [Fact] // Job 7: enemies
+    [Fact] // Enemies
     public void enemies()
     {
         var p = start();
@@ -119,7 +119,7 @@ public class PlayerTests
         True(s.Contains("enemy_charge") && s.Contains("enemy_shoot") && count(p, "Drop U") > 0);
     }
 
-    [Fact] // Job 8: crates
+    [Fact] // Crates
     public void crates_break()
     {
         var p = start();
@@ -130,7 +130,7 @@ public class PlayerTests
         True(!s.Contains("Crate ") && s.Contains("HiddenRocketDrop ") && s.Contains("LaserDrop "));
     }
 
-    [Fact] // Job 9: dialogue zones
+    [Fact] // Dialogue zones
     public void dialogue_zone()
     {
         var p = start();

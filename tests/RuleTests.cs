@@ -1,4 +1,4 @@
-// Rules the jobs rest on, on paths the job tests (LevelTests) don't take.
+// Rules the play rests on, on paths that PlayerTests and LevelTests don't take.
 using System;
 using Xunit;
 using static LevelTests;
